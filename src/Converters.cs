@@ -83,8 +83,7 @@ namespace BraroNia.Services.Core
 
         /// <summary>
         /// Returns null when the text does not parse or the type is not listed; callers treat null
-        /// as failure. Byte and SByte are not listed, so byte keys pass CanConvert but then always
-        /// fail to parse.
+        /// as failure.
         /// </summary>
         internal static object TryParseAll(Type typeToConvert, string valueToConvert)
         {
@@ -103,6 +102,20 @@ namespace BraroNia.Services.Core
                     if (DateTime.TryParse(valueToConvert, out var dateTimeValue))
                     {
                         result = dateTimeValue;
+                    }
+
+                    break;
+                case TypeCode.Byte:
+                    if (byte.TryParse(valueToConvert, out var byteValue))
+                    {
+                        result = byteValue;
+                    }
+
+                    break;
+                case TypeCode.SByte:
+                    if (sbyte.TryParse(valueToConvert, out var sbyteValue))
+                    {
+                        result = sbyteValue;
                     }
 
                     break;

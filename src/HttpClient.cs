@@ -45,6 +45,7 @@ namespace BraroNia.Services.Core
             if (secure) builder.WithHttpsTransport();
 
             Client = builder.Build();
+            ctx.PrepareHttpClient(Client.HttpClient);
         }
 
         public RPCClient Client { get; set; }

@@ -106,14 +106,21 @@ namespace BraroNia.Services.Core
     public class Result
     {
         /// <summary>
-        /// Never produces an error result: an exception from the request propagates to the awaiting
-        /// caller.
+        /// A TE thrown by the request comes back as an error result; any other exception propagates
+        /// to the awaiting caller.
         /// </summary>
         public static async Task<IResult<T, TE>> FromHttpRequest<T, TE>(Task<T> request)
             where T : new()
             where TE : Exception
         {
-            return Result<T, TE>.Ok(await request);
+            try
+            {
+                return Result<T, TE>.Ok(await request);
+            }
+            catch (TE e)
+            {
+                return Result<T, TE>.Err(e);
+            }
         }
     }
 }
