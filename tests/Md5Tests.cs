@@ -1,4 +1,3 @@
-using BraroNia.Services.Core;
 using Xunit;
 
 namespace BraroNia.Services.Core.Tests
