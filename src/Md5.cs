@@ -17,7 +17,7 @@ namespace BraroNia.Services.Core
             while (hashTime > 0)
             {
                 hashTime--;
-                HashAlgorithm md5Hash = new MD5CryptoServiceProvider();
+                using HashAlgorithm md5Hash = new MD5CryptoServiceProvider();
                 bytes = md5Hash.ComputeHash(bytes);
             }
 
@@ -42,7 +42,7 @@ namespace BraroNia.Services.Core
             while (hashTime > 0)
             {
                 hashTime--;
-                HashAlgorithm md5Hash = new MD5CryptoServiceProvider();
+                using HashAlgorithm md5Hash = new MD5CryptoServiceProvider();
                 bytes = md5Hash.ComputeHash(bytes);
             }
 
