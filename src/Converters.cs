@@ -193,7 +193,7 @@ namespace BraroNia.Services.Core
             var keyType = typeToConvert.GetGenericArguments()[0];
 
             // Example: Dictionary<int, string> matches, Dictionary<string, int> does not.
-            return keyType.IsEnum == true || IsNumericType(keyType);
+            return keyType.IsEnum || IsNumericType(keyType);
         }
 
         public override object ReadJson(JsonReader reader, Type objectType,
@@ -220,15 +220,15 @@ namespace BraroNia.Services.Core
 
             // A duplicate key after parsing, such as "1" and "01", makes Add throw
             // ArgumentException, which is reported as a JsonException.
-            foreach (DictionaryEntry? kv in genericDictionary)
+            foreach (DictionaryEntry kv in genericDictionary)
             {
-                var stringKey = (string)kv.Value.Key;
+                var stringKey = (string)kv.Key;
                 try
                 {
                     if (keyType.IsEnum)
                     {
                         // We want to be case-insensitive about enums
-                        toReturnDictionary.Add(Enum.Parse(keyType, stringKey, true), kv.Value.Value);
+                        toReturnDictionary.Add(Enum.Parse(keyType, stringKey, true), kv.Value);
                     }
                     else
                     {
@@ -238,7 +238,7 @@ namespace BraroNia.Services.Core
                             throw new JsonException($"failed to parse json property {stringKey} into {keyType}");
                         }
 
-                        toReturnDictionary.Add(parsedKey, kv.Value.Value);
+                        toReturnDictionary.Add(parsedKey, kv.Value);
                     }
                 }
                 catch (ArgumentException ex)
@@ -260,9 +260,9 @@ namespace BraroNia.Services.Core
 
             var genericDictionaryType = typeof(Dictionary<,>).MakeGenericType(typeof(string), valueType);
             var genericDictionary = (IDictionary)Activator.CreateInstance(genericDictionaryType);
-            foreach (DictionaryEntry? kv in (IDictionary)value)
+            foreach (DictionaryEntry kv in (IDictionary)value)
             {
-                genericDictionary.Add(kv.Value.Key.ToString(), kv.Value.Value);
+                genericDictionary.Add(kv.Key.ToString(), kv.Value);
             }
 
             serializer.Serialize(writer, genericDictionary);
