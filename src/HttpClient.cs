@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Threading.Tasks;
 using BraroNia.RPC;
 using UnityEngine;
@@ -98,7 +99,7 @@ namespace BraroNia.Services.Core
             {
                 // A 503 is mapped directly, before the error body is parsed, so an unavailable
                 // service yields ServiceUnavailable whatever the body holds.
-                if (httpException != null && (int)httpException.StatusCode == 503)
+                if (httpException != null && httpException.StatusCode == HttpStatusCode.ServiceUnavailable)
                     return new HttpResult<T, E>
                     {
                         Ok = false,
