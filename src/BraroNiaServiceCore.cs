@@ -26,7 +26,7 @@ namespace BraroNia.Services.Core
         {
             Endpoint = endpoint;
 
-            Context = SdkContext.From(config.Distro.Id, language.ToString(), config.Version);
+            Context = SdkContext.From(config.Distro.Id, language, config.Version);
 
             AgentAdaptor = new AgentAdaptor();
             GameConfig = config;
