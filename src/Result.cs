@@ -98,7 +98,7 @@ namespace BraroNia.Services.Core
         public override string ToString()
         {
             var errString = Error != null ? Error.ToString() : "unknown error";
-            var exString = Exception != null ? $"{Exception?.Message}\r\n{Exception?.StackTrace}" : string.Empty;
+            var exString = Exception != null ? $"{Exception.Message}\r\n{Exception.StackTrace}" : string.Empty;
             return $"{GetType().Name}: {errString}\r\n{exString}";
         }
     }
